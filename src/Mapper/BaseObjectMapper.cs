@@ -271,7 +271,7 @@ namespace Obravel.Protocol.Base.Mapper
                             }
                             else if (value != null && value.GetType() != dt.PropertyInfo.PropertyType)
                             {
-                                value = Convert.ChangeType(value, dt.PropertyInfo.PropertyType);
+                                value = Convert.ChangeType(value, Nullable.GetUnderlyingType(dt.PropertyInfo.PropertyType) ?? dt.PropertyInfo.PropertyType);
                             }
 
                             dt.PropertyInfo.SetValue(t, value);

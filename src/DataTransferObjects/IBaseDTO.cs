@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Obravel.Protocol.DataTransferObjects
+{
+    public interface IBaseDTO
+    {
+        Dictionary<byte, object> ToDictionary();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Obravel.Protocol.RequestAndResponse
+{
+    public interface IBaseRequest
+    {
+        bool IsValid { get; }
+
+        string GetErrorMessage();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Obravel.Protocol.RequestAndResponse
+{
+    public interface IBaseResponse
+    {
+    }
+}
