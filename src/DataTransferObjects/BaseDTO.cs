@@ -19,8 +19,8 @@ namespace Obravel.Protocol.Base.DataTransferObjects
 
         public override bool Equals(object obj)
         {
-            BaseDTO data;
-            if ((data = obj as BaseDTO) == null)
+            BaseDTO data = obj as BaseDTO;
+            if (data == null)
             {
                 return false;
             }
@@ -53,9 +53,8 @@ namespace Obravel.Protocol.Base.DataTransferObjects
         {
             // XOR of member hashes ignores order, and two equal members cancel out, e.g. two ints
             // of 5 give 0, so distinct DTOs often share hashes.
-            var dtList = TypeExt.GetCachedProperties<DataMemberAttribute>(this.GetType());
             int result = 0;
-            foreach (var dt in dtList)
+            foreach (var dt in TypeExt.GetCachedProperties<DataMemberAttribute>(this.GetType()))
             {
                 object value = dt.GetValue(this);
                 result ^= value == null ? 0 : value.GetHashCode();
