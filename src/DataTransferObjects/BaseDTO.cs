@@ -36,11 +36,11 @@ namespace Obravel.Protocol.Base.DataTransferObjects
             {
                 return false;
             }
-            foreach (var dt in TypeExt.GetCachedProperties<DataMemberAttribute>(data.GetType()))
+            foreach (var property in TypeExt.GetCachedProperties<DataMemberAttribute>(data.GetType()))
             {
                 // Lists and arrays compare by reference here, so DTOs holding equal but separate
                 // collections are not equal.
-                if(!object.Equals(dt.GetValue(this), dt.GetValue(data)))
+                if(!object.Equals(property.GetValue(this), property.GetValue(data)))
                 {
                     return false;
                 }
@@ -54,9 +54,9 @@ namespace Obravel.Protocol.Base.DataTransferObjects
             // XOR of member hashes ignores order, and two equal members cancel out, e.g. two ints
             // of 5 give 0, so distinct DTOs often share hashes.
             int result = 0;
-            foreach (var dt in TypeExt.GetCachedProperties<DataMemberAttribute>(this.GetType()))
+            foreach (var property in TypeExt.GetCachedProperties<DataMemberAttribute>(this.GetType()))
             {
-                object value = dt.GetValue(this);
+                object value = property.GetValue(this);
                 result ^= value == null ? 0 : value.GetHashCode();
             }
 

@@ -29,14 +29,14 @@ namespace Obravel.Protocol.Base.Mapper
         {
             // Properties are read with t.GetType(), so a derived instance passed as a base T still
             // fills its own members.
-            foreach (var dt in TypeExt.GetCachedProperties<DataMemberAttribute>(t.GetType()))
+            foreach (var property in TypeExt.GetCachedProperties<DataMemberAttribute>(t.GetType()))
             {
-                DataMemberAttribute dtAttribute = (DataMemberAttribute)dt.Attribute;
+                DataMemberAttribute dataMember = (DataMemberAttribute)property.Attribute;
 
                 // A Name that is missing or not a number from 0 to 255 throws here, before any
                 // lookup.
-                Byte code = Byte.Parse(dtAttribute.Name);
-                if (dt.PropertyInfo == null)
+                Byte code = Byte.Parse(dataMember.Name);
+                if (property.PropertyInfo == null)
                 {
                     throw new Exception(String.Format("Error: property [code = {0}]", code));
                 }
@@ -53,7 +53,7 @@ namespace Obravel.Protocol.Base.Mapper
                         Object[] valueArray = value as Object[] ?? ((value as ArrayList)?.ToArray());
                         if (valueArray != null)
                         {
-                            Type propType = dt.PropertyInfo.PropertyType;
+                            Type propType = property.PropertyInfo.PropertyType;
                    
                             if (propType == typeof(List<Dictionary<byte, Object>>))
                             {
@@ -64,7 +64,7 @@ namespace Obravel.Protocol.Base.Mapper
                                     // type, or the cast throws and the error below is raised.
                                     newList.Add((Dictionary<byte, Object>)item);
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Dictionary<long, Object>>))
                             {
@@ -73,12 +73,12 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add((Dictionary<long, Object>)item);
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Object>))
                             {
                                 var newList = new List<object>(valueArray);
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Int64>))
                             {
@@ -89,7 +89,7 @@ namespace Obravel.Protocol.Base.Mapper
                                     // works, but 3.5 makes Parse throw instead of truncating.
                                     newList.Add(Int64.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Int32>))
                             {
@@ -98,7 +98,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(Int32.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Int16>))
                             {
@@ -107,7 +107,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(Int16.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<Byte>))
                             {
@@ -116,7 +116,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(Byte.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<float>))
                             {
@@ -125,7 +125,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(float.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<UInt32>))
                             {
@@ -134,7 +134,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(UInt32.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<UInt16>))
                             {
@@ -143,7 +143,7 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(UInt16.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(List<UInt64>))
                             {
@@ -152,58 +152,58 @@ namespace Obravel.Protocol.Base.Mapper
                                 {
                                     newList.Add(UInt64.Parse(item.ToString()));
                                 }
-                                dt.PropertyInfo.SetValue(t, newList);
+                                property.PropertyInfo.SetValue(t, newList);
                             }
                             else if (propType == typeof(Int16[]))
                             {
                                 // Array elements must be boxed floats; a boxed int or double makes
                                 // the unbox throw. Fractions truncate toward zero, e.g. 2.9
                                 // becomes 2.
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int16)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int16)(float)x));
                             }
                             else if (propType == typeof(Int32[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int32)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int32)(float)x));
                             }
                             else if (propType == typeof(Int64[]))
                             {
                                 // Large values lose precision through float, e.g. 16777217 arrives
                                 // as 16777216.
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int64)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Int64)(float)x));
                             }
                             else if (propType == typeof(Byte[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Byte)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Byte)(float)x));
                             }
                             else if (propType == typeof(float[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (float)x));
                             }
                             else if (propType == typeof(Double[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Double)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (Double)(float)x));
                             }
                             else if (propType == typeof(SByte[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (SByte)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (SByte)(float)x));
                             }
                             else if (propType == typeof(UInt16[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt16)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt16)(float)x));
                             }
                             else if (propType == typeof(UInt32[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt32)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt32)(float)x));
                             }
                             else if (propType == typeof(UInt64[]))
                             {
-                                dt.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt64)(float)x));
+                                property.PropertyInfo.SetValue(t, Array.ConvertAll(valueArray, x => (UInt64)(float)x));
                             }
                             else
                             {
                                 // Any other property type gets the raw object array, so SetValue
                                 // only succeeds for object[] or a type it is assignable to.
-                                dt.PropertyInfo.SetValue(t, valueArray);
+                                property.PropertyInfo.SetValue(t, valueArray);
                             }
                         }
                         else
@@ -212,7 +212,7 @@ namespace Obravel.Protocol.Base.Mapper
                             // round (2.5 to 2, 3.5 to 4) while these casts truncate.
                             if (value is float)
                             {
-                                Type propType = dt.PropertyInfo.PropertyType;
+                                Type propType = property.PropertyInfo.PropertyType;
                                 if (propType.IsGenericType && propType.GetGenericTypeDefinition() == typeof(Nullable<>))
                                 {
                                     Type nullableBase = Nullable.GetUnderlyingType(propType);
@@ -269,26 +269,26 @@ namespace Obravel.Protocol.Base.Mapper
                                 }
 
                             }
-                            else if (value != null && value.GetType() != dt.PropertyInfo.PropertyType)
+                            else if (value != null && value.GetType() != property.PropertyInfo.PropertyType)
                             {
-                                value = Convert.ChangeType(value, Nullable.GetUnderlyingType(dt.PropertyInfo.PropertyType) ?? dt.PropertyInfo.PropertyType);
+                                value = Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyInfo.PropertyType) ?? property.PropertyInfo.PropertyType);
                             }
 
-                            dt.PropertyInfo.SetValue(t, value);
+                            property.PropertyInfo.SetValue(t, value);
                         }
                     }
                     catch (Exception ex)
                     {
                         // Wraps every conversion failure with the field code and both types,
                         // keeping the cause as the inner exception.
-                        throw new Exception(String.Format("Error: property [code = {0}, type = {1}], value [type = {2}]", code, dt.PropertyInfo.PropertyType.Name, value == null ? "null" : value.GetType().Name), ex);
+                        throw new Exception(String.Format("Error: property [code = {0}, type = {1}], value [type = {2}]", code, property.PropertyInfo.PropertyType.Name, value == null ? "null" : value.GetType().Name), ex);
                     }
                 }
-                else if (dtAttribute.IsRequired)
+                else if (dataMember.IsRequired)
                 {
                     // Only raised when DataMember IsRequired is set; the message reports the
                     // static T, not the runtime type being filled.
-                    throw new Exception(String.Format("Not optional value not found! Code = {0} Property = {1}, Type = {2}", dtAttribute.Name, dt.PropertyInfo.Name, typeof(T).Name));
+                    throw new Exception(String.Format("Not optional value not found! Code = {0} Property = {1}, Type = {2}", dataMember.Name, property.PropertyInfo.Name, typeof(T).Name));
                 }
             }
         }
@@ -308,13 +308,13 @@ namespace Obravel.Protocol.Base.Mapper
                 return new Dictionary<byte, object>();
             }
             
-            var dtList = TypeExt.GetCachedProperties<DataMemberAttribute>(data.GetType());
-            Dictionary<byte, object> result = new Dictionary<byte, object>(dtList.Count);
-            foreach (var dt in dtList)
+            var properties = TypeExt.GetCachedProperties<DataMemberAttribute>(data.GetType());
+            Dictionary<byte, object> result = new Dictionary<byte, object>(properties.Count);
+            foreach (var property in properties)
             {
                 // Add throws if two members share a code, so codes must be unique within a type
                 // and its bases.
-                result.Add(Byte.Parse(((DataMemberAttribute)dt.Attribute).Name), dt.PropertyInfo.GetValue(data));
+                result.Add(Byte.Parse(((DataMemberAttribute)property.Attribute).Name), property.PropertyInfo.GetValue(data));
             }
             return result;
         }
